@@ -1755,8 +1755,21 @@ namespace ExcelFileUtils
             textBoxProps.Height = (uint)(Math.Ceiling((double)(totalHeight + topOffset + bottomOffset)));
         }
 
+        /// <summary>
+        /// Paragraph form. Measures the lines that the paragraph drawing builder writes: one per
+        /// run with its own props, then a blank default line for the empty paragraph after each
+        /// input paragraph.
+        /// </summary>
         private static void CalculateTextBoxHeight(ref ExcelTextBoxProps textBoxProps, List<ExcelTextBoxParagraph> textBoxParagraphs)
         {
+            List<ExcelTextBoxLine> textBoxLines = new List<ExcelTextBoxLine>();
+            foreach (var paragraph in textBoxParagraphs)
+            {
+                foreach (var run in paragraph.TextRuns)
+                    textBoxLines.Add(new ExcelTextBoxLine(run.TextProps, run.Alignment) { Text = run.Text });
+                textBoxLines.Add(new ExcelTextBoxLine() { Text = "" });
+            }
+            CalculateTextBoxHeight(ref textBoxProps, textBoxLines);
         }
 
         /// <summary>
@@ -2035,6 +2048,7 @@ namespace ExcelFileUtils
                 rp1.FontSize = line.TextProps.FontSize * 100;
                 rp1.Underline = (A.TextUnderlineValues)line.TextProps.Underline;
                 rp1.Bold = line.TextProps.Bold;
+                rp1.Italic = line.TextProps.Italic;
                 rp1.Strike = (A.TextStrikeValues)line.TextProps.Strike;
                 // Tightens character spacing by one hundredth of a point.
                 rp1.Spacing = -1;
@@ -2258,6 +2272,7 @@ namespace ExcelFileUtils
                     rp1.FontSize = line.TextProps.FontSize * 100;
                     rp1.Underline = (A.TextUnderlineValues)line.TextProps.Underline;
                     rp1.Bold = line.TextProps.Bold;
+                    rp1.Italic = line.TextProps.Italic;
                     rp1.Strike = (A.TextStrikeValues)line.TextProps.Strike;
                     rp1.Spacing = -1;
 
