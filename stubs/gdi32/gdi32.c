@@ -26,21 +26,27 @@ extern int GdipMeasureString(void *graphics, const unsigned short *string, int l
 /* The object selected into each DC; a DC whose object is set back to NULL frees its slot. */
 static struct { void *hdc; void *obj; } selected[MAX_DCS];
 
+/* The slot of hdc, or -1 when nothing is selected into it; find_slot(NULL) gives a free slot. */
+static int find_slot(void *hdc)
+{
+    int i;
+
+    for (i = 0; i < MAX_DCS; i++)
+        if (selected[i].hdc == hdc)
+            return i;
+    return -1;
+}
+
 void *SelectObject(void *hdc, void *obj)
 {
-    int i, free_slot = -1;
+    int i = find_slot(hdc);
     void *old;
 
-    for (i = 0; i < MAX_DCS; i++) {
-        if (selected[i].hdc == hdc)
-            break;
-        if (selected[i].hdc == NULL && free_slot < 0)
-            free_slot = i;
-    }
-    if (i == MAX_DCS) {
-        if (obj == NULL || free_slot < 0)
+    if (hdc == NULL)
+        return NULL;
+    if (i < 0) {
+        if (obj == NULL || (i = find_slot(NULL)) < 0)
             return NULL;
-        i = free_slot;
         selected[i].hdc = hdc;
         selected[i].obj = NULL;
     }
@@ -79,12 +85,9 @@ int GetTextExtentPoint32(void *hdc, const char *text, int count, SIZE *size)
     static void *format;
     unsigned short wide[MAX_TEXT];
     RectF layout = { 0, 0, 0, 0 }, box = { 0, 0, 0, 0 };
-    void *font = NULL;
-    int i, length, status;
+    int slot = find_slot(hdc), length, status;
+    void *font = slot < 0 ? NULL : selected[slot].obj;
 
-    for (i = 0; i < MAX_DCS; i++)
-        if (selected[i].hdc == hdc && hdc != NULL)
-            font = selected[i].obj;
     if (font == NULL || text == NULL || size == NULL || count < 0)
         return 0;
     if (format == NULL && GdipStringFormatGetGenericTypographic(&format) != 0)
