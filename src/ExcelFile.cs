@@ -344,56 +344,54 @@ namespace ExcelFileUtils
             try
             {
                 // create a spreadsheet
-                SpreadsheetDocument spDoc = SpreadsheetDocument.Create(docName, SpreadsheetDocumentType.Workbook);
-
-                // create a basic workbook
-                WorkbookPart workbookPart = spDoc.AddWorkbookPart();
-                workbookPart.Workbook = new Workbook();
-
-                // add a workbook styles part
-                WorkbookStylesPart wbspStyles = workbookPart.AddNewPart<WorkbookStylesPart>();
-                // The styles part must exist before cells refer to style indexes 1 and 2.
-                GenerateWorkbookStylesPartContent(wbspStyles);
-
-                // add empty worksheet
-                WorksheetPart wsPart = workbookPart.AddNewPart<WorksheetPart>();
-                wsPart.Worksheet = new Worksheet(new SheetData());
-                // Page margins are written in inches.
-                PageMargins wsMargins = new PageMargins()
+                using (SpreadsheetDocument spDoc = SpreadsheetDocument.Create(docName, SpreadsheetDocumentType.Workbook))
                 {
-                    Left = 0.25D,
-                    Right = 0.25D,
-                    Top = 0.75D,
-                    Bottom = 0.75D,
-                    Header = 0.3D,
-                    Footer = 0.3D
-                };
-                // FitToWidth and FitToHeight set to 0 mean no page-count limit in that direction.
-                PageSetup wsSetup = new PageSetup()
-                {
-                    FitToWidth = (UInt32Value)0U,
-                    FitToHeight = (UInt32Value)0U,
-                    Orientation = OrientationValues.Portrait,
-                    Id = spDoc.WorkbookPart.GetIdOfPart(wsPart)
-                };
-                // Margins go before PageSetup, because the worksheet schema requires that element
-                // order.
-                wsPart.Worksheet.Append(wsMargins);
-                wsPart.Worksheet.Append(wsSetup);
-                Sheets sheets = spDoc.WorkbookPart.Workbook.AppendChild<Sheets>(new Sheets());
+                    // create a basic workbook
+                    WorkbookPart workbookPart = spDoc.AddWorkbookPart();
+                    workbookPart.Workbook = new Workbook();
 
-                // add sheet
-                Sheet sheet = new Sheet()
-                {
-                    Id = spDoc.WorkbookPart.GetIdOfPart(wsPart),
-                    SheetId = (UInt32Value)1U,
-                    Name = sheetName
-                };
-                sheets.Append(sheet);
-                workbookPart.Workbook.Save();
-                // The document is not in a using block. If an exception is thrown earlier, it is
-                // never closed.
-                spDoc.Close();
+                    // add a workbook styles part
+                    WorkbookStylesPart wbspStyles = workbookPart.AddNewPart<WorkbookStylesPart>();
+                    // The styles part must exist before cells refer to style indexes 1 and 2.
+                    GenerateWorkbookStylesPartContent(wbspStyles);
+
+                    // add empty worksheet
+                    WorksheetPart wsPart = workbookPart.AddNewPart<WorksheetPart>();
+                    wsPart.Worksheet = new Worksheet(new SheetData());
+                    // Page margins are written in inches.
+                    PageMargins wsMargins = new PageMargins()
+                    {
+                        Left = 0.25D,
+                        Right = 0.25D,
+                        Top = 0.75D,
+                        Bottom = 0.75D,
+                        Header = 0.3D,
+                        Footer = 0.3D
+                    };
+                    // FitToWidth and FitToHeight set to 0 mean no page-count limit in that direction.
+                    PageSetup wsSetup = new PageSetup()
+                    {
+                        FitToWidth = (UInt32Value)0U,
+                        FitToHeight = (UInt32Value)0U,
+                        Orientation = OrientationValues.Portrait
+                    };
+                    // Margins go before PageSetup, because the worksheet schema requires that element
+                    // order.
+                    wsPart.Worksheet.Append(wsMargins);
+                    wsPart.Worksheet.Append(wsSetup);
+                    Sheets sheets = spDoc.WorkbookPart.Workbook.AppendChild<Sheets>(new Sheets());
+
+                    // add sheet
+                    Sheet sheet = new Sheet()
+                    {
+                        Id = spDoc.WorkbookPart.GetIdOfPart(wsPart),
+                        SheetId = (UInt32Value)1U,
+                        Name = sheetName
+                    };
+                    sheets.Append(sheet);
+                    workbookPart.Workbook.Save();
+                    spDoc.Close();
+                }
             }
             catch
             {
@@ -441,9 +439,7 @@ namespace ExcelFileUtils
                     {
                         Columns colSizes = (Columns)wsPart.Worksheet.GetFirstChild<Columns>();
                         bool newColumns = false;
-                        // A Columns element is created only when none exists. An existing one has
-                        // new Column entries appended, even when one is already present for that
-                        // column.
+                        // A Columns element is created only when none exists.
                         if (colSizes == null)
                         {
                             colSizes = new Columns();
@@ -479,7 +475,15 @@ namespace ExcelFileUtils
                                                 // and max_char_width 7 gives (51 + 10) / 7 ≈ 8.71
                                                 // characters.
                                                 var colWidth = (float)((Math.Ceiling(widthInPixels.Width) + (2 * cell_padding)) / max_char_width);
-                                                colSizes.Append(new Column() { Min = colIndex, Max = colIndex, Width = colWidth, BestFit = true, CustomWidth = true });
+                                                // An entry that covers the column takes the new
+                                                // width. Otherwise the new entry goes before the
+                                                // first later one, so entries stay ordered and
+                                                // never overlap.
+                                                var column = colSizes.Elements<Column>().FirstOrDefault(c => c.Max >= colIndex);
+                                                if (column != null && column.Min <= colIndex)
+                                                    column.Width = colWidth;
+                                                else
+                                                    colSizes.InsertBefore(new Column() { Min = colIndex, Max = colIndex, Width = colWidth, BestFit = true, CustomWidth = true }, column);
                                             }
                                         }
                                     }
@@ -1818,7 +1822,9 @@ namespace ExcelFileUtils
             else
             {
                 row = new Row() { RowIndex = rowIndex };
-                sheetData.Append(row);
+                // Rows stay in ascending order: the new row goes before the first higher one, or
+                // last when there is none.
+                sheetData.InsertBefore(row, sheetData.Elements<Row>().FirstOrDefault(r => r.RowIndex > rowIndex));
             }
             return row;
         }
@@ -1839,12 +1845,13 @@ namespace ExcelFileUtils
             Cell refCell = null;
             foreach (Cell cell in row.Elements<Cell>())
             {
-                // Position is decided only against references of the same length, compared
-                // case-insensitively. For example, B1 goes before C1, but is never compared with
-                // AA1.
-                if (cell.CellReference.Value.Length == cellReference.Length)
+                // All cells of a row share its number, so a longer reference is a later column,
+                // and references of the same length compare case-insensitively. For example, B1
+                // goes before C1 and before AA1.
+                if (cell.CellReference.Value.Length >= cellReference.Length)
                 {
-                    if (string.Compare(cell.CellReference.Value, cellReference, true) > 0)
+                    if (cell.CellReference.Value.Length > cellReference.Length ||
+                        string.Compare(cell.CellReference.Value, cellReference, true) > 0)
                     {
                         refCell = cell;
                         break;

@@ -99,6 +99,8 @@ namespace ExcelFileUtils.Tests
                 Assert.Empty(sheet.GetFirstChild<SheetData>().Elements());
                 Assert.Equal(0.25D, sheet.GetFirstChild<PageMargins>().Left.Value);
                 Assert.Equal(OrientationValues.Portrait, sheet.GetFirstChild<PageSetup>().Orientation.Value);
+                // The sheet has no printer settings part for the page setup to refer to.
+                Assert.Null(sheet.GetFirstChild<PageSetup>().Id);
                 Assert.Equal(1U, d.WorkbookPart.Workbook.Sheets.Elements<Sheet>().Single().SheetId.Value);
                 return 0;
             });
@@ -142,13 +144,15 @@ namespace ExcelFileUtils.Tests
         {
             string path = NewWorkbook();
 
+            Assert.True(ExcelFile.InsertText(path, "Data", "AA", 1, "wide"));
             Assert.True(ExcelFile.InsertText(path, "Data", "C", 1, "same"));
             Assert.True(ExcelFile.InsertText(path, "Data", "A", 1, "first"));
             Assert.True(ExcelFile.InsertText(path, null, "B", 1, "same"));
+            Assert.True(ExcelFile.InsertText(path, "", "B", 5, "fifth row"));
             Assert.True(ExcelFile.InsertText(path, "", "B", 2, "second row"));
 
-            Assert.Equal(new[] { "A1=first", "B1=same", "C1=same", "B2=second row" }, Cells(path));
-            Assert.Equal(3, Read(path, d => d.WorkbookPart.SharedStringTablePart.SharedStringTable.Elements<SharedStringItem>().Count()));
+            Assert.Equal(new[] { "A1=first", "B1=same", "C1=same", "AA1=wide", "B2=second row", "B5=fifth row" }, Cells(path));
+            Assert.Equal(5, Read(path, d => d.WorkbookPart.SharedStringTablePart.SharedStringTable.Elements<SharedStringItem>().Count()));
         }
 
         [Fact]
@@ -214,6 +218,15 @@ namespace ExcelFileUtils.Tests
             // measures 8 px and gives (8 + 10) / 7.
             Assert.Equal(81.0 / 7, columns[0].Width.Value, 3);
             Assert.Equal(18.0 / 7, columns[1].Width.Value, 3);
+
+            // A second call updates the entries it has and keeps new ones in column order.
+            Assert.True(ExcelFile.InsertText(path, "Data", "A", 1, "0000000000"));
+            Assert.True(ExcelFile.AdjustColumnWidth(path, "Data", 1, new List<string> { "C", "A" }));
+
+            columns = Read(path, d => SheetPart(d, "Data").Worksheet.GetFirstChild<Columns>().Elements<Column>().ToList());
+            Assert.Equal(new uint[] { 1, 2, 3 }, columns.Select(c => c.Min.Value));
+            Assert.Equal(new uint[] { 1, 2, 3 }, columns.Select(c => c.Max.Value));
+            Assert.Equal(18.0 / 7, columns[2].Width.Value, 3);
         }
 
         [Fact]
