@@ -313,7 +313,7 @@ namespace ExcelFileUtils
             // With max_char_width 7: (int)(2 * (8 / 4) + 1.5) = 5 pixels of padding.
             cell_padding = (int)(2 * ((float)(max_char_width + 1) / 4.0F) + 1.5F);   // trial-and-error estimation
             // With the numbers above: (64 - 5) / 7 ≈ 8.43 characters.
-            ColumnWidthChars = (float)((float)(ColumnWidthPixels - cell_padding) / max_char_width);
+            ColumnWidthChars = (float)(ColumnWidthPixels - cell_padding) / max_char_width;
         }
 
         private class Win32
@@ -418,26 +418,26 @@ namespace ExcelFileUtils
                     // A name that does not match makes First throw, so the method returns false.
                     if (sheetName != null && sheetName.Length > 0)
                     {
-                        theSheet = (Sheet)document.WorkbookPart.Workbook
+                        theSheet = document.WorkbookPart.Workbook
                                     .GetFirstChild<Sheets>()
                                     .Elements<Sheet>().Where(s => s.Name == sheetName).First();
                     }
                     else
                     {
-                        theSheet = (Sheet)document.WorkbookPart.Workbook
+                        theSheet = document.WorkbookPart.Workbook
                                     .GetFirstChild<Sheets>()
                                     .Elements<Sheet>().OrderBy(x => x.Id).First();
                     }
                     WorksheetPart wsPart = (WorksheetPart)document.WorkbookPart.GetPartById(theSheet.Id);
 
                     // look for Columns child element, create it if not found
-                    SheetData sheetData = (SheetData)wsPart.Worksheet.GetFirstChild<SheetData>();
+                    SheetData sheetData = wsPart.Worksheet.GetFirstChild<SheetData>();
                     // A missing row leaves the file unsaved and still returns true.
                     var row = sheetData.Elements<Row>().Where(r => r.RowIndex == rowIndex).Count() > 0 ?
                                 sheetData.Elements<Row>().Where(r => r.RowIndex == rowIndex).First() : null;
                     if (row != null)
                     {
-                        Columns colSizes = (Columns)wsPart.Worksheet.GetFirstChild<Columns>();
+                        Columns colSizes = wsPart.Worksheet.GetFirstChild<Columns>();
                         bool newColumns = false;
                         // A Columns element is created only when none exists.
                         if (colSizes == null)
@@ -614,12 +614,12 @@ namespace ExcelFileUtils
                     Sheet theSheet = null;
                     if (sheetName != null && sheetName.Length > 0)
                     {
-                        theSheet = (Sheet)document.WorkbookPart.Workbook.GetFirstChild<Sheets>().Elements<Sheet>().Where(s => s.Name == sheetName).
+                        theSheet = document.WorkbookPart.Workbook.GetFirstChild<Sheets>().Elements<Sheet>().Where(s => s.Name == sheetName).
                                     FirstOrDefault();
                     }
                     else
                     {
-                        theSheet = (Sheet)document.WorkbookPart.Workbook.GetFirstChild<Sheets>().Elements<Sheet>().OrderBy(x => x.Id).FirstOrDefault();
+                        theSheet = document.WorkbookPart.Workbook.GetFirstChild<Sheets>().Elements<Sheet>().OrderBy(x => x.Id).FirstOrDefault();
                     }
                     // An unknown sheet name does nothing and still returns true.
                     if (theSheet != null)
@@ -654,7 +654,7 @@ namespace ExcelFileUtils
                             // and appended later.
                             try
                             {
-                                theView = (SheetView)wsPart.Worksheet.GetFirstChild<SheetViews>().Elements<SheetView>().First();
+                                theView = wsPart.Worksheet.GetFirstChild<SheetViews>().Elements<SheetView>().First();
                             }
                             catch
                             {
@@ -727,13 +727,13 @@ namespace ExcelFileUtils
                     Sheet theSheet = null;
                     if (sheetName != null && sheetName.Length > 0)
                     {
-                        theSheet = (Sheet)document.WorkbookPart.Workbook
+                        theSheet = document.WorkbookPart.Workbook
                                     .GetFirstChild<Sheets>()
                                     .Elements<Sheet>().Where(s => s.Name == sheetName).First();
                     }
                     else
                     {
-                        theSheet = (Sheet)document.WorkbookPart.Workbook
+                        theSheet = document.WorkbookPart.Workbook
                                     .GetFirstChild<Sheets>()
                                     .Elements<Sheet>().OrderBy(x => x.Id).First();
                     }
@@ -787,13 +787,13 @@ namespace ExcelFileUtils
                     Sheet theSheet = null;
                     if (sheetName != null && sheetName.Length > 0)
                     {
-                        theSheet = (Sheet)document.WorkbookPart.Workbook
+                        theSheet = document.WorkbookPart.Workbook
                                     .GetFirstChild<Sheets>()
                                     .Elements<Sheet>().Where(s => s.Name == sheetName).First();
                     }
                     else
                     {
-                        theSheet = (Sheet)document.WorkbookPart.Workbook
+                        theSheet = document.WorkbookPart.Workbook
                                     .GetFirstChild<Sheets>()
                                     .Elements<Sheet>().OrderBy(x => x.Id).First();
                     }
@@ -806,7 +806,7 @@ namespace ExcelFileUtils
 
                     // find WorkSheet and it's Data section on the file
                     WorksheetPart wsPart = (WorksheetPart)document.WorkbookPart.GetPartById(theSheet.Id);
-                    var sheetData = (SheetData)wsPart.Worksheet.GetFirstChild<SheetData>();
+                    var sheetData = wsPart.Worksheet.GetFirstChild<SheetData>();
 
                     // get all values from data (comma-separated)
                     string[] values = data.Split(new char[] { ',' });
@@ -827,7 +827,7 @@ namespace ExcelFileUtils
                         // padded text and values too large for Int32 become shared strings.
                         if (Int32.TryParse(value, out newValue))
                         {
-                            cell.CellValue = new CellValue((int)newValue);
+                            cell.CellValue = new CellValue(newValue);
                             cell.DataType = new EnumValue<CellValues>(CellValues.Number);
                         }
                         else
@@ -883,13 +883,13 @@ namespace ExcelFileUtils
                     Sheet theSheet = null;
                     if (sheetName != null && sheetName.Length > 0)
                     {
-                        theSheet = (Sheet)document.WorkbookPart.Workbook
+                        theSheet = document.WorkbookPart.Workbook
                                     .GetFirstChild<Sheets>()
                                     .Elements<Sheet>().Where(s => s.Name == sheetName).First();
                     }
                     else
                     {
-                        theSheet = (Sheet)document.WorkbookPart.Workbook
+                        theSheet = document.WorkbookPart.Workbook
                                     .GetFirstChild<Sheets>()
                                     .Elements<Sheet>().OrderBy(x => x.Id).First();
                     }
@@ -902,7 +902,7 @@ namespace ExcelFileUtils
 
                     // find WorkSheet and it's Data section on the file
                     WorksheetPart wsPart = (WorksheetPart)document.WorkbookPart.GetPartById(theSheet.Id);
-                    var sheetData = (SheetData)wsPart.Worksheet.GetFirstChild<SheetData>();
+                    var sheetData = wsPart.Worksheet.GetFirstChild<SheetData>();
 
                     // get all values from data (comma-separated)
                     string[] values = data.Split(new char[] { ',' });
@@ -922,7 +922,7 @@ namespace ExcelFileUtils
                         int newValue;
                         if (Int32.TryParse(value, out newValue))
                         {
-                            cell.CellValue = new CellValue((int)newValue);
+                            cell.CellValue = new CellValue(newValue);
                             cell.DataType = new EnumValue<CellValues>(CellValues.Number);
                         }
                         else
@@ -970,13 +970,13 @@ namespace ExcelFileUtils
                     Sheet theSheet = null;
                     if (sheetName != null && sheetName.Length > 0)
                     {
-                        theSheet = (Sheet)document.WorkbookPart.Workbook
+                        theSheet = document.WorkbookPart.Workbook
                                     .GetFirstChild<Sheets>()
                                     .Elements<Sheet>().Where(s => s.Name == sheetName).First();
                     }
                     else
                     {
-                        theSheet = (Sheet)document.WorkbookPart.Workbook
+                        theSheet = document.WorkbookPart.Workbook
                                     .GetFirstChild<Sheets>()
                                     .Elements<Sheet>().OrderBy(x => x.Id).First();
                     }
@@ -989,7 +989,7 @@ namespace ExcelFileUtils
 
                     // find WorkSheet and it's Data section on the file
                     WorksheetPart wsPart = (WorksheetPart)document.WorkbookPart.GetPartById(theSheet.Id);
-                    var sheetData = (SheetData)wsPart.Worksheet.GetFirstChild<SheetData>();
+                    var sheetData = wsPart.Worksheet.GetFirstChild<SheetData>();
 
                     // loop through list elements: each element correspond to a a set of one or many values to be inserted 
                     //                             at the same row (comma-separated)
@@ -1013,7 +1013,7 @@ namespace ExcelFileUtils
                             int newValue;
                             if (Int32.TryParse(value, out newValue))
                             {
-                                cell.CellValue = new CellValue((int)newValue);
+                                cell.CellValue = new CellValue(newValue);
                                 cell.DataType = new EnumValue<CellValues>(CellValues.Number);
                             }
                             else
@@ -1061,7 +1061,7 @@ namespace ExcelFileUtils
                 using (SpreadsheetDocument document = SpreadsheetDocument.Open(docName, true))
                 {
                     // find sheets and rename theone with old name
-                    foreach (OpenXmlElement o in (OpenXmlElement)document.WorkbookPart.Workbook.GetFirstChild<Sheets>())
+                    foreach (OpenXmlElement o in document.WorkbookPart.Workbook.GetFirstChild<Sheets>())
                     {
                         Sheet sheet = (Sheet)o;
                         if (strOldSheetName == (string)sheet.Name)
@@ -1095,7 +1095,7 @@ namespace ExcelFileUtils
             List<ExcelFile.ExcelTextBoxLine> lines = new List<ExcelFile.ExcelTextBoxLine>();
             try
             {
-                string[] wrappedLines = (string[])text.Split(new char[] { '\n' });
+                string[] wrappedLines = text.Split(new char[] { '\n' });
 
                 foreach (var wrappedLine in wrappedLines)
                 {
@@ -1126,7 +1126,7 @@ namespace ExcelFileUtils
             List<ExcelFile.ExcelTextBoxParagraph> lines = new List<ExcelFile.ExcelTextBoxParagraph>();
             try
             {
-                string[] wrappedLines = (string[])text.Split(new char[] { '\n' });
+                string[] wrappedLines = text.Split(new char[] { '\n' });
 
                 foreach (var wrappedLine in wrappedLines)
                 {
