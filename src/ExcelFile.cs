@@ -275,7 +275,6 @@ namespace ExcelFileUtils
             Console.WriteLine("Constructor");
 
             char[] checkDigits = new char[10] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9' };
-            StringFormat format = new StringFormat(StringFormat.GenericTypographic);
 
             using (System.Drawing.Font font = new System.Drawing.Font(NormalFontName, NormalFontSize, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point))
             {
@@ -447,7 +446,6 @@ namespace ExcelFileUtils
                         }
                         foreach (var columnName in columnNames)
                         {
-                            var cellReference = (string)(columnName + rowIndex);
                             var cell = row.Elements<Cell>().Where(c => c.CellReference.Value == columnName + rowIndex).Count() > 0 ?
                                         row.Elements<Cell>().Where(c => c.CellReference.Value == columnName + rowIndex).First() : null;
                             if (cell != null)
@@ -1178,7 +1176,6 @@ namespace ExcelFileUtils
                     var drawing = wsPart.Worksheet.Elements<Drawing>().Where(s => s.Id == "rId1");
 
                     // check if drawing element exists and remove it if so
-                    var drawingCount = drawing.Count();
                     // The query is re-run on every pass, so each removal is seen before the next
                     // check.
                     while (drawing.Count() > 0)
@@ -1250,7 +1247,6 @@ namespace ExcelFileUtils
                     var drawing = wsPart.Worksheet.Elements<Drawing>().Where(s => s.Id == "rId1");
 
                     // check if drawing element exists and remove it if so
-                    var drawingCount = drawing.Count();
                     while (drawing.Count() > 0)
                     {
                         drawing.ElementAt(0).Remove();
@@ -1679,9 +1675,6 @@ namespace ExcelFileUtils
                 if (line.TextProps.Strike != TextStrikeValues.NoStrike)
                     style |= FontStyle.Strikeout;
 
-                StringFormat format = new StringFormat(StringFormat.GenericTypographic);
-                format.FormatFlags = StringFormatFlags.NoWrap | StringFormatFlags.NoClip;
-
                 string wrappedText;
 
                 using (System.Drawing.Bitmap bm = new System.Drawing.Bitmap(10, 10))
@@ -1870,7 +1863,6 @@ namespace ExcelFileUtils
         {
             Worksheet worksheet = worksheetPart.Worksheet;
             SheetData sheetData = worksheet.GetFirstChild<SheetData>();
-            string cellReference = columnName + rowIndex;
 
             // if the worksheet does not contain a row with the specified row index, insert one.
             Row row = GetRow(ref sheetData, rowIndex);
