@@ -1914,13 +1914,13 @@ namespace ExcelFileUtils
             fromMarker1.Append(rowId1);
             fromMarker1.Append(rowOffset1);
 
-            // Calculate cell DPIs (?) so the control ends inside the cell?
-            float xPixelPerCell = 96F;
-            float yPixelPerCell = 96F;
+            // Screen pixels per inch, for turning pixels into EMU at 914400 per inch.
+            float xPixelsPerInch = 96F;
+            float yPixelsPerInch = 96F;
 
             // Width in EMU, rounded up. For example, 300 pixels gives 300 / 96 * 914400 = 2857500.
-            long xWidth = (long)Math.Ceiling(((float)textBoxProps.Width / xPixelPerCell) * 914400F);
-            long yWidth = (long)Math.Ceiling(((float)textBoxProps.Height / yPixelPerCell) * 914400F);
+            long xWidth = (long)Math.Ceiling(((float)textBoxProps.Width / xPixelsPerInch) * 914400F);
+            long yWidth = (long)Math.Ceiling(((float)textBoxProps.Height / yPixelsPerInch) * 914400F);
 
             DW.Extent extent1 = new DW.Extent() { Cx = xWidth, Cy = yWidth };
             DW.Shape shape1 = new DW.Shape() { Macro = "", TextLink = "" };
@@ -1953,8 +1953,8 @@ namespace ExcelFileUtils
             DW.ShapeProperties shapeProperties1 = new DW.ShapeProperties();
 
             A.Transform2D transform2D1 = new A.Transform2D();
-            long xOffset = (long)Math.Ceiling(((float)textBoxProps.X / xPixelPerCell) * 914400F);
-            long yOffset = (long)Math.Ceiling(((float)textBoxProps.Y / yPixelPerCell) * 914400F);
+            long xOffset = (long)Math.Ceiling(((float)textBoxProps.X / xPixelsPerInch) * 914400F);
+            long yOffset = (long)Math.Ceiling(((float)textBoxProps.Y / yPixelsPerInch) * 914400F);
             A.Offset offset1 = new A.Offset() { X = xOffset, Y = yOffset };
             A.Extents extents1 = new A.Extents() { Cx = xWidth, Cy = yWidth };
 
@@ -2148,13 +2148,13 @@ namespace ExcelFileUtils
             fromMarker1.Append(rowId1);
             fromMarker1.Append(rowOffset1);
 
-            // Calculate cell DPIs (?) so the control ends inside the cell?
-            float xPixelPerCell = 96F;
-            float yPixelPerCell = 96F;
+            // Screen pixels per inch, for turning pixels into EMU at 914400 per inch.
+            float xPixelsPerInch = 96F;
+            float yPixelsPerInch = 96F;
 
             // Unlike the line form, this truncates rather than rounding up when converting to EMU.
-            long xWidth = (long)(((float)textBoxProps.Width / xPixelPerCell) * 914400F);
-            long yWidth = (long)(((float)textBoxProps.Height / yPixelPerCell) * 914400F);
+            long xWidth = (long)(((float)textBoxProps.Width / xPixelsPerInch) * 914400F);
+            long yWidth = (long)(((float)textBoxProps.Height / yPixelsPerInch) * 914400F);
 
             DW.Extent extent1 = new DW.Extent() { Cx = xWidth, Cy = yWidth };
             DW.Shape shape1 = new DW.Shape() { Macro = "", TextLink = "" };
@@ -2180,8 +2180,8 @@ namespace ExcelFileUtils
             DW.ShapeProperties shapeProperties1 = new DW.ShapeProperties();
 
             A.Transform2D transform2D1 = new A.Transform2D();
-            long xOffset = (long)(((float)textBoxProps.X / xPixelPerCell) * 914400F);
-            long yOffset = (long)(((float)textBoxProps.Y / yPixelPerCell) * 914400F);
+            long xOffset = (long)(((float)textBoxProps.X / xPixelsPerInch) * 914400F);
+            long yOffset = (long)(((float)textBoxProps.Y / yPixelsPerInch) * 914400F);
             A.Offset offset1 = new A.Offset() { X = xOffset, Y = yOffset };
             A.Extents extents1 = new A.Extents() { Cx = xWidth, Cy = yWidth };
 
